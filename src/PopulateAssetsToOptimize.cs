@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TMPro;
 using Newtonsoft.Json;
 using System.IO;
-using OptimizationOutputDoNext;
+using static OptimizationOutputDoNext;
 using System.Linq;
 using System;
 using System.Drawing;

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using UnityEngine;
+using static OptimizationOutputDoNext;
+
+/// <summary>
+/// Holds the frame data of the upload on the canvas: the cameras' frame-data files and the one
+/// being shown.
+/// </summary>
+public class ApiCall : MonoBehaviour
+{
+    public GameObject theManager;
+    public string[] files;
+    public int numberOfCameras;
+    public int currentIteration;
+    public List<FrameAsset> frameAssets;
+    public string path;
+
+    public void SaveFrameData()
+    {
+    }
+
+    public void ImportFrameData()
+    {
+    }
+}
