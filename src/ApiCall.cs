@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using UnityEngine;
 using static OptimizationOutputDoNext;
 
@@ -15,8 +17,12 @@ public class ApiCall : MonoBehaviour
     public List<FrameAsset> frameAssets;
     public string path;
 
+    /// <summary>
+    /// Writes the camera's frame assets as JSON to path.
+    /// </summary>
     public void SaveFrameData()
     {
+        File.WriteAllText(path, JsonConvert.SerializeObject(frameAssets));
     }
 
     public void ImportFrameData()
