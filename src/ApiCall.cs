@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using static OptimizationOutputDoNext;
@@ -25,7 +26,14 @@ public class ApiCall : MonoBehaviour
         File.WriteAllText(path, JsonConvert.SerializeObject(frameAssets));
     }
 
+    /// <summary>
+    /// Lists the cameras' frame-data files that the upload saved, in name order, and loads the
+    /// frame assets of the current camera (counted from 1).
+    /// </summary>
     public void ImportFrameData()
     {
+        files = Directory.GetFiles(Application.persistentDataPath, "*_frameData.json").OrderBy(file => file, System.StringComparer.Ordinal).ToArray();
+        numberOfCameras = files.Length;
+        frameAssets = JsonConvert.DeserializeObject<List<FrameAsset>>(File.ReadAllText(files[currentIteration - 1]));
     }
 }
