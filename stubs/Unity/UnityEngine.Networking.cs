@@ -33,7 +33,7 @@ namespace UnityEngine.Networking
         public string contentType { get; }
     }
 
-    public class UnityWebRequestAsyncOperation : YieldInstruction { }
+    public class UnityWebRequestAsyncOperation { }
 
     public class DownloadHandler
     {
@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         private const string ApiHost = "https://api.example";
         private static readonly HttpClient client = new HttpClient();

@@ -100,9 +100,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component { }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         /// <summary>Runs the coroutine to its end before returning, nested coroutines included.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -147,12 +145,10 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public class Coroutine : YieldInstruction { }
+    public class Coroutine { }
 
     /// <summary>A wait that is not slept through: coroutines here run to their end at once.</summary>
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         public WaitForSeconds(float seconds) { }
     }
