@@ -257,8 +257,8 @@ public class PopulateAssetsToOptimize : MonoBehaviour
     }
     
     /// <summary>
-    /// Sums the pixel counts like GetPerTextureSizes, but with no catch, so an unreadable texture
-    /// path throws out of this method.
+    /// Sums the pixel counts like GetPerTextureSizes; a texture path that can't be read as an image
+    /// counts as 0.
     /// </summary>
     public int CalculateTotalTextureSize(AssetInfo asset)
     {
@@ -282,17 +282,24 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                 else
                 {
                     // Split string is not successful, calculate width and height of the image
-                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(theTextureSizes))
+                    try
                     {
-                        string theWidth = image.Width.ToString();
-                        string theHeight = image.Height.ToString();
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(theTextureSizes))
+                        {
+                            string theWidth = image.Width.ToString();
+                            string theHeight = image.Height.ToString();
 
-                        // Display the width and height in the console or use them as needed
-                        System.Console.WriteLine("Width: " + theWidth + ", Height: " + theHeight);
+                            // Display the width and height in the console or use them as needed
+                            System.Console.WriteLine("Width: " + theWidth + ", Height: " + theHeight);
 
-                        // Calculate the texture size using the image dimensions
-                        int individualTextureSize = int.Parse(theWidth) * int.Parse(theHeight);
-                        totalTextureSize += individualTextureSize;
+                            // Calculate the texture size using the image dimensions
+                            int individualTextureSize = int.Parse(theWidth) * int.Parse(theHeight);
+                            totalTextureSize += individualTextureSize;
+                        }
+                    }
+                    catch
+                    {
+                        // An image that can't be read adds nothing to the total.
                     }
                 }
             }
@@ -466,15 +473,15 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                 
                 }
             }
-            // Accept stays off while excess polygons remain; the texture check below overwrites
-            // this state for the same frame.
+            // Accept stays off while excess polygons remain; only the first frame can switch it
+            // on, so a later frame's excess keeps it off.
             if(numberOfPolygons1 > 0)
             {
                 acceptButton.SetActive(false);
                 waitForSelectButton.SetActive(true);
 
             }
-            else if(0 >= numberOfPolygons1)
+            else if(0 >= numberOfPolygons1 && theObject == frameAssets[0])
             {
                 acceptButton.SetActive(true);
                 waitForSelectButton.SetActive(false);
@@ -527,15 +534,14 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                 }
 
             }
-            // Only the last frame's texture result decides the buttons, because each frame
-            // overwrites the state.
-            if(numberOfTextures1 > 0)
+            // Accept stays off while excess textures or polygons remain in any frame.
+            if(numberOfTextures1 > 0 || numberOfPolygons1 > 0)
             {
                 acceptButton.SetActive(false);
                 waitForSelectButton.SetActive(true);
 
             }
-            else if(0 >= numberOfTextures1)
+            else if(0 >= numberOfTextures1 && theObject == frameAssets[0])
             {
                 acceptButton.SetActive(true);
                 waitForSelectButton.SetActive(false);

@@ -53,6 +53,14 @@ public class AssetScreenTests
         Assert.Equal(new[] { "B", "A", "D" }, Rows());
         Assert.True(leftOut.activeSelf);
 
+        // Without B too, A alone can't meet frame 1's polygon target, whatever frame 2 meets.
+        GameObject rowB = scene.Assets.theListOfAssetsThatShowUp[0];
+        scene.Assets.AddToTheListOfNotToAdd(rowB.GetComponent<theAssetInfo>().theAsset, shown, leftOut, rowB);
+        Assert.Equal(new[] { "A", "D" }, Rows());
+        Assert.True(scene.WaitForSelectButton.activeSelf);
+        Assert.False(scene.AcceptButton.activeSelf);
+        scene.Assets.RemoveFromListOfNotToAdd(rowB.GetComponent<theAssetInfo>().theAsset, shown, leftOut, rowB);
+
         scene.Assets.RemoveFromListOfNotToAdd(rowC.GetComponent<theAssetInfo>().theAsset, shown, leftOut, rowC);
         Assert.Equal(new[] { "B", "C", "D" }, Rows());
         Assert.Null(rowC.transform.parent);
@@ -90,7 +98,7 @@ public class AssetScreenTests
         using (var bitmap = new System.Drawing.Bitmap(3, 5)) bitmap.Save(png, ImageFormat.Png);
 
         Assert.Equal(new[] { 2048 * 1024, 15, 0 }, scene.Assets.GetPerTextureSizes(Asset("T", 0, 0, "2048_1024", png, png + ".missing")).Values);
-        Assert.Equal(2048 * 1024 + 15, scene.Assets.CalculateTotalTextureSize(Asset("T", 0, 0, "2048_1024", png)));
+        Assert.Equal(2048 * 1024 + 15, scene.Assets.CalculateTotalTextureSize(Asset("T", 0, 0, "2048_1024", png, png + ".missing")));
     }
 
     private IEnumerable<string> Rows() => scene.Assets.theListOfAssetsThatShowUp.Select(row => row.name);
