@@ -171,6 +171,12 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
     private IEnumerator UploadFileCoRoutine()
     {
+        // Without a chosen stage there are no ids to send, so nothing is charged or uploaded.
+        if (stageID == null)
+        {
+            yield break;
+        }
+
         string projectName = "";
         string mapName = "";
         bool gotProjectInfo = false;
@@ -235,6 +241,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
         unrealProjectFilePath = GetNewestFile(ClientImportLocation,  "*.csv");
 
         bool EverythingGood = true;
+        bool aCameraFailed = false;
 
         //Need to clear out the cached folder first
         string[] filesIn = Directory.GetFiles(Application.persistentDataPath, "*.json");
@@ -268,8 +275,8 @@ public class OptimizationOutputDoNext : MonoBehaviour
             //query
             int theUserID = int.Parse(userId);
             int theVersion = int.Parse(version);
-            // companyID, locationID and stageID are only set by OnDropdownOptionChanged. If no
-            // stage was picked they are null, and int.Parse throws here.
+            // companyID, locationID and stageID are only set by OnDropdownOptionChanged; the
+            // upload does not start before a stage is picked.
             int theCompanyID = int.Parse(companyID);
             int theLocationID = int.Parse(locationID);
             int theStageID = int.Parse(stageID);
@@ -295,13 +302,14 @@ public class OptimizationOutputDoNext : MonoBehaviour
 
             jsonDirectory = jsonDirectory.Replace("\\", "/");
 
+            jsonFile = "";
             try
             {
                 string[] filesInTheJSONDir = Directory.GetFiles(jsonDirectory, "*.json");
                 
                 // The JSON chosen is the one whose creation time is closest to this camera CSV's.
-                // If the folder is missing or empty, jsonFile keeps its previous value, or "" on
-                // the first camera.
+                // If the folder is missing or empty, jsonFile stays "" and the camera is skipped
+                // when its JSON fails to parse.
                 jsonFile = filesInTheJSONDir.OrderBy(f => Math.Abs((File.GetCreationTime(f) - csvFileTime).TotalSeconds)).First();
             }
             catch (Exception ex)
@@ -339,9 +347,9 @@ public class OptimizationOutputDoNext : MonoBehaviour
             catch (Newtonsoft.Json.JsonException jsonEx)
             {
                 Console.WriteLine("An error occurred while deserializing the JSON: " + jsonEx.Message);
-                // A parse failure ends the whole coroutine. That means the processing panel stays
-                // visible and later cameras are not uploaded.
-                yield break; // Stop execution of this coroutine if deserialization failed
+                // A parse failure skips this camera; the later cameras are still uploaded.
+                aCameraFailed = true;
+                continue;
             }
 
             yield return new WaitForSeconds(0.5f);
@@ -354,11 +362,12 @@ public class OptimizationOutputDoNext : MonoBehaviour
             {
                 yield return www.SendWebRequest();
 
-                // On an upload error the code falls through to polling. That polling uses
-                // theOutputFromTheEndpoint from the previous camera, or null on the first.
+                // On an upload error there is nothing to poll for, so this camera is skipped.
                 if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
                 {
                     UnityEngine.Debug.Log(www.error);
+                    aCameraFailed = true;
+                    continue;
                 }
                 else
                 {
@@ -376,7 +385,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
             yield return new WaitForSeconds(2);
 
             // The download is polled every 5 seconds with no limit until it succeeds with a size
-            // that matches Content-Length. The continue on a mismatch skips that 5-second wait.
+            // that matches Content-Length.
             while (true)
             {
                 theProcessingPanelHeader.GetComponent<TMP_Text>().text = "Connecting to Server";
@@ -404,6 +413,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                         if (contentLength != null && long.TryParse(contentLength, out var expectedFileSize) && expectedFileSize != (long)www.downloadedBytes)
                         {
                             Debug.Log($"Downloaded data size ({www.downloadedBytes} bytes) does not match expected file size ({expectedFileSize} bytes).");
+                            yield return new WaitForSeconds(5);
                             continue;
                         }
 
@@ -520,7 +530,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     limitSelector = 10;
 
                 }
-                else{limitSelector = 0;}
+                else{limitSelector = 11;}
 
                 List<int> polys = new List<int>();
                 List<AssetInfo> allPolyAssetsData = new List<AssetInfo>();
@@ -538,8 +548,8 @@ public class OptimizationOutputDoNext : MonoBehaviour
                             string frameKeyInside = unrealProperty2.Name;
                             var value = jsonInfo[unrealFrameKey][frameKeyInside];
                             // An asset with no PolygonCount still goes on to GetAllTheData, which
-                            // reads PolygonCount with Value<int>(). That read can throw and end
-                            // the coroutine.
+                            // reads PolygonCount with Value<int>(). That read fails, so it gives
+                            // null and the asset is left out.
                             if (value["PolygonCount"] == null)
                             {
                                 UnityEngine.Debug.Log("PolygonCount is null for frame: " + unrealFrameKey + ", asset: " + frameKeyInside);
@@ -651,7 +661,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     limitSelector = 10;
 
                 }
-                else{limitSelector = 0;}
+                else{limitSelector = 11;}
 
                 List<int> largestTextureSizes = new List<int>();
                 List<AssetInfo> allSizeTextureAssetsData = new List<AssetInfo>();
@@ -671,7 +681,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                             // A frame can be in only one of the two bound dictionaries, so for a
                             // given frame number either this pass or the CPU pass runs, never
                             // both. The merge below then only ever creates new entries.
-                            foreach (JProperty unrealProperty3 in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"].Children().OfType<JProperty>())
+                            foreach (JProperty unrealProperty3 in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"]?.Children().OfType<JProperty>() ?? Enumerable.Empty<JProperty>())
                             {
                                 
                                 string materialKey = unrealProperty3.Name;
@@ -688,9 +698,8 @@ public class OptimizationOutputDoNext : MonoBehaviour
                                         // total.
                                         textureSizesArray = textureSizeValueAsString.Split('_');
                                         // When the split does not give two parts, the string is
-                                        // tried as an image path to read real dimensions. Even
-                                        // when that works, the texture is still skipped by the
-                                        // continue below, so the measured size is never added.
+                                        // tried as an image path to read real dimensions; the
+                                        // texture is skipped only when that fails too.
                                         if (textureSizesArray.Length != 2)
                                         {
                                             try
@@ -704,8 +713,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                                                     string heightAsString = height.ToString();
 
                                                     Console.WriteLine("Width: " + widthAsString + ", Height: " + heightAsString);
-                                                    textureSizesArray[0] = widthAsString;
-                                                    textureSizesArray[1] = heightAsString;
+                                                    textureSizesArray = new[] { widthAsString, heightAsString };
                                                 }
                                             }
                                             
@@ -715,8 +723,11 @@ public class OptimizationOutputDoNext : MonoBehaviour
                                                 Console.WriteLine("Error: " + e.Message);
                                             }
 
-                                            UnityEngine.Debug.Log("Unexpected texture size format for frame: " + unrealFrameKey + ", asset: " + frameKeyInside + ", material: " + materialKey + ", texture: " + textureKey + ". Expected '_'-separated string, got " + textureSizeValueAsString);
-                                            continue; // Skip this texture due to unexpected format
+                                            if (textureSizesArray.Length != 2)
+                                            {
+                                                UnityEngine.Debug.Log("Unexpected texture size format for frame: " + unrealFrameKey + ", asset: " + frameKeyInside + ", material: " + materialKey + ", texture: " + textureKey + ". Expected '_'-separated string, got " + textureSizeValueAsString);
+                                                continue; // Skip this texture due to unexpected format
+                                            }
                                         }
                                     }
                                     catch (System.Exception e)
@@ -838,8 +849,9 @@ public class OptimizationOutputDoNext : MonoBehaviour
         }
 
 
-        // If the loop never runs, or no camera had slow frames, this shows success.
-        if(EverythingGood == true)
+        // If the loop never runs, or no camera had slow frames and none was skipped, this shows
+        // success.
+        if(EverythingGood == true && aCameraFailed == false)
         {
             theProcessingPanel.SetActive(false);
             theCanvas.GetComponent<WhereToGoBackToProjectScanner>().ProjectProfilingSuccess.SetActive(true);
@@ -849,6 +861,12 @@ public class OptimizationOutputDoNext : MonoBehaviour
             theProcessingPanel.SetActive(false);
             theCanvas.GetComponent<WhereToGoBackToProjectScanner>().ProjectProfilingOptiError.SetActive(true);
             theManager.GetComponent<ApiSystem>().theTotalNumberOfCameras = currentNumber;
+        }
+        else
+        {
+            theProcessingPanel.SetActive(false);
+            theCanvas.GetComponent<WhereToGoBackToProjectScanner>().OutputScreen.GetComponent<GetAllTheProfilesAvalable>().noProfiles.GetComponent<TMP_Text>().text = "SOMETHING HAPPENED RESTART SYSTEM!";
+            theCanvas.GetComponent<WhereToGoBackToProjectScanner>().OutputScreen.GetComponent<GetAllTheProfilesAvalable>().noProfiles.SetActive(true);
         }
 
         yield return new WaitForSeconds(1);
@@ -939,7 +957,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     continue; // Skip this part of the loop
                 }
                 
-                float frameDurationMs = float.Parse(frameData["FrameTime"]);
+                float frameDurationMs = float.Parse(frameData["FrameTime"], System.Globalization.CultureInfo.InvariantCulture);
 
                 if (frameDurationMs > bufferAdjustedDurationMs)
                 {
@@ -948,12 +966,12 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     // A frame over budget is classed as GPU bound when game thread time is below
                     // GPU time, and as CPU bound when it is above. When the two are exactly equal
                     // the frame goes into neither list.
-                    if (float.Parse(frameData["GameThreadTime"]) < float.Parse(frameData["GPUTime"])) 
+                    if (float.Parse(frameData["GameThreadTime"], System.Globalization.CultureInfo.InvariantCulture) < float.Parse(frameData["GPUTime"], System.Globalization.CultureInfo.InvariantCulture)) 
                     {
                         UnityEngine.Debug.Log("gpu bound");
                         gpuBoundsFrames[frameNumber] = new Dictionary<string, float> { { "totalTimeinMS", bufferAdjustedDurationMs  }, {"MSOver", timeOverLimit } };
                     }
-                    else if (float.Parse(frameData["GameThreadTime"]) > float.Parse(frameData["GPUTime"])) 
+                    else if (float.Parse(frameData["GameThreadTime"], System.Globalization.CultureInfo.InvariantCulture) > float.Parse(frameData["GPUTime"], System.Globalization.CultureInfo.InvariantCulture)) 
                     {
                         UnityEngine.Debug.Log("cpu bound");
                         cpuBoundsFrames[frameNumber] = new Dictionary<string, float> { { "totalTimeinMS", bufferAdjustedDurationMs  }, {"MSOver", timeOverLimit } };
@@ -978,90 +996,98 @@ public class OptimizationOutputDoNext : MonoBehaviour
     }
 
     /// <summary>
-    /// Every field is read with Value&lt;T&gt;() on a path that is assumed to exist. A missing
-    /// position, scale, rotation or materialWithTexture node throws instead of returning null, so
-    /// the callers' null checks never fire.
+    /// Every field is read with Value&lt;T&gt;() on a path that is assumed to exist. An asset
+    /// missing any of them, such as its position, PolygonCount or materialWithTexture, gives null,
+    /// which the callers leave out.
     /// </summary>
     private AssetInfo GetAllTheData(JObject jsonInfo, string frameName, string assetIDNumber)
     {
-        var positionData = new Position
+        try
         {
-            x = jsonInfo[frameName][assetIDNumber]["position"]["x"].Value<double>(),
-            y = jsonInfo[frameName][assetIDNumber]["position"]["y"].Value<double>(),
-            z = jsonInfo[frameName][assetIDNumber]["position"]["z"].Value<double>()
-        };
-
-        var scaleData = new Scale
-        {
-            x = jsonInfo[frameName][assetIDNumber]["scale"]["x"].Value<double>(),
-            y = jsonInfo[frameName][assetIDNumber]["scale"]["y"].Value<double>(),
-            z = jsonInfo[frameName][assetIDNumber]["scale"]["z"].Value<double>()
-        };
-
-        var rotationData = new Rotation
-        {
-            yaw = jsonInfo[frameName][assetIDNumber]["rotation"]["yaw"].Value<double>(),
-            pitch = jsonInfo[frameName][assetIDNumber]["rotation"]["pitch"].Value<double>(),
-            roll = jsonInfo[frameName][assetIDNumber]["rotation"]["roll"].Value<double>()
-        };
-
-        var assetInfo = new AssetInfo
-        {
-            actorName = jsonInfo[frameName][assetIDNumber]["actorName"].Value<string>(),
-            staticMeshName = jsonInfo[frameName][assetIDNumber]["staticMeshName"].Value<string>(),
-            staticMeshPath = jsonInfo[frameName][assetIDNumber]["staticMeshPath"].Value<string>(),
-            materialWithTexture = new Dictionary<string, MaterialWithTexture>(),
-            position = positionData,
-            rotation = rotationData,
-            scale = scaleData,
-            lodLevel = jsonInfo[frameName][assetIDNumber]["lodLevel"].Value<int>(),
-            distance = jsonInfo[frameName][assetIDNumber]["distance"].Value<double>(),
-            screenSize = jsonInfo[frameName][assetIDNumber]["screenSize"].Value<double>(),
-            precentTri = jsonInfo[frameName][assetIDNumber]["precentTri"].Value<double>(),
-            PolygonCount = jsonInfo[frameName][assetIDNumber]["PolygonCount"].Value<int>(),
-            company_id = 0,
-            product_id = 0,
-            project_id = 0,
-            asset_id = 0,
-            OptimizationType = new Dictionary<string, string>
+            var positionData = new Position
             {
-
-            },
-        };
-
-        // Both optimisation flags start as "0", and the ID fields start as zero for later code to
-        // fill in.
-        assetInfo.OptimizationType["mesh"] = "0";
-        assetInfo.OptimizationType["texture"] = "0";
-        
-
-        foreach (JProperty materialProp in jsonInfo[frameName][assetIDNumber]["materialWithTexture"].Children().OfType<JProperty>())
-        {
-            string materialKey = materialProp.Name;
-            var materialInfo = new MaterialWithTexture
-            {
-                Textures = new Dictionary<string, TextureInfo>()
+                x = jsonInfo[frameName][assetIDNumber]["position"]["x"].Value<double>(),
+                y = jsonInfo[frameName][assetIDNumber]["position"]["y"].Value<double>(),
+                z = jsonInfo[frameName][assetIDNumber]["position"]["z"].Value<double>()
             };
 
-            foreach (JProperty textureProp in jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey].Children().OfType<JProperty>())
+            var scaleData = new Scale
             {
-                string textureKey = textureProp.Name;
+                x = jsonInfo[frameName][assetIDNumber]["scale"]["x"].Value<double>(),
+                y = jsonInfo[frameName][assetIDNumber]["scale"]["y"].Value<double>(),
+                z = jsonInfo[frameName][assetIDNumber]["scale"]["z"].Value<double>()
+            };
 
-                var textureInfo = new TextureInfo
+            var rotationData = new Rotation
+            {
+                yaw = jsonInfo[frameName][assetIDNumber]["rotation"]["yaw"].Value<double>(),
+                pitch = jsonInfo[frameName][assetIDNumber]["rotation"]["pitch"].Value<double>(),
+                roll = jsonInfo[frameName][assetIDNumber]["rotation"]["roll"].Value<double>()
+            };
+
+            var assetInfo = new AssetInfo
+            {
+                actorName = jsonInfo[frameName][assetIDNumber]["actorName"].Value<string>(),
+                staticMeshName = jsonInfo[frameName][assetIDNumber]["staticMeshName"].Value<string>(),
+                staticMeshPath = jsonInfo[frameName][assetIDNumber]["staticMeshPath"].Value<string>(),
+                materialWithTexture = new Dictionary<string, MaterialWithTexture>(),
+                position = positionData,
+                rotation = rotationData,
+                scale = scaleData,
+                lodLevel = jsonInfo[frameName][assetIDNumber]["lodLevel"].Value<int>(),
+                distance = jsonInfo[frameName][assetIDNumber]["distance"].Value<double>(),
+                screenSize = jsonInfo[frameName][assetIDNumber]["screenSize"].Value<double>(),
+                precentTri = jsonInfo[frameName][assetIDNumber]["precentTri"].Value<double>(),
+                PolygonCount = jsonInfo[frameName][assetIDNumber]["PolygonCount"].Value<int>(),
+                company_id = 0,
+                product_id = 0,
+                project_id = 0,
+                asset_id = 0,
+                OptimizationType = new Dictionary<string, string>
                 {
-                    textureName = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureName"].Value<string>(),
-                    texturePath = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["texturePath"].Value<string>(),
-                    textureParam = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureParam"].Value<string>(),
-                    textureSize = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureSize"].Value<string>()
+
+                },
+            };
+
+            // Both optimisation flags start as "0", and the ID fields start as zero for later code to
+            // fill in.
+            assetInfo.OptimizationType["mesh"] = "0";
+            assetInfo.OptimizationType["texture"] = "0";
+        
+
+            foreach (JProperty materialProp in jsonInfo[frameName][assetIDNumber]["materialWithTexture"].Children().OfType<JProperty>())
+            {
+                string materialKey = materialProp.Name;
+                var materialInfo = new MaterialWithTexture
+                {
+                    Textures = new Dictionary<string, TextureInfo>()
                 };
 
-                materialInfo.Textures[textureKey] = textureInfo;
+                foreach (JProperty textureProp in jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey].Children().OfType<JProperty>())
+                {
+                    string textureKey = textureProp.Name;
+
+                    var textureInfo = new TextureInfo
+                    {
+                        textureName = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureName"].Value<string>(),
+                        texturePath = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["texturePath"].Value<string>(),
+                        textureParam = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureParam"].Value<string>(),
+                        textureSize = jsonInfo[frameName][assetIDNumber]["materialWithTexture"][materialKey][textureKey]["textureSize"].Value<string>()
+                    };
+
+                    materialInfo.Textures[textureKey] = textureInfo;
+                }
+
+                assetInfo.materialWithTexture[materialKey] = materialInfo;
             }
 
-            assetInfo.materialWithTexture[materialKey] = materialInfo;
+            return assetInfo;
         }
-
-        return assetInfo;
+        catch (Exception ex)
+        {
+            UnityEngine.Debug.Log("Could not read asset " + assetIDNumber + " of frame " + frameName + ": " + ex.Message);
+            return null;
+        }
     }
 
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -84,7 +85,7 @@ public class UploadTests
     [Theory]
     [InlineData(5, 20000)]   // under 10 ms over: the two largest polygon counts
     [InlineData(12, 22500)]  // under 15 ms over: the three largest
-    [InlineData(60, 0)]      // 50 ms over or more: none
+    [InlineData(60, 22500)]  // 50 ms over or more: the eleven largest, here all three
     public void ThePolygonTargetFollowsTheMillisecondsOverBudget(float msOver, int polygons)
     {
         ProfilerScene scene = StageChosen();
@@ -113,6 +114,49 @@ public class UploadTests
     }
 
     [Fact]
+    public void ACameraThatCantBeUploadedOrReadIsSkippedAndNotShownAsSuccess()
+    {
+        // The capture's frame row has no GPU time, so the API refuses it.
+        ProfilerScene refused = StageChosen();
+        Capture(refused, "1,40.0");
+        PaidUpload(refused);
+        AssertAskedForARestart(refused);
+
+        // The camera has no profiler JSON beside it.
+        ProfilerScene unread = StageChosen();
+        Project(unread, null);
+        PaidUpload(unread);
+        AssertAskedForARestart(unread);
+    }
+
+    [Fact]
+    public void AnAssetWithoutAPolygonCountIsLeftOut()
+    {
+        ProfilerScene scene = StageChosen();
+        JObject json = JObject.Parse(File.ReadAllText(Path.Combine(Scenes.Data, "JSON", "CameraTest_Sequence_Cam1.json")));
+        ((JObject)json["1"]["2"]).Remove("PolygonCount");
+        Project(scene, json.ToString());
+
+        PaidUpload(scene);
+
+        Assert.Equal(new[] { "Rock_01", "Tree_03" }, FrameData()[0].OptiNeeded.Polygon.Assets.Select(asset => asset.actorName));
+        Assert.Equal(20000, FrameData()[0].OptiNeeded.Polygon.Number);
+    }
+
+    [Fact]
+    public void WithoutAStageNothingIsUploaded()
+    {
+        ProfilerScene scene = Scenes.New();
+        scene.Screens.ShowUIElement(scene.OutputScreen);
+
+        PaidUpload(scene);
+
+        Assert.False(scene.ProcessingPanel.activeSelf);
+        Assert.False(scene.Success.activeSelf);
+        Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*.json"));
+    }
+
+    [Fact]
     public void WithoutAManagerTheOutputScreenAsksForARestart()
     {
         ProfilerScene scene = StageChosen();
@@ -127,6 +171,9 @@ public class UploadTests
     [Fact]
     public void FramesOverBudgetAreSplitIntoCpuAndGpuBound()
     {
+        // The times are read with a dot as the decimal separator, whatever the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var frames = new Dictionary<string, Dictionary<string, string>>
         {
             ["0"] = Frame("40", "30", "20"),
@@ -134,9 +181,11 @@ public class UploadTests
             ["2"] = Frame("40", "25", "25"),
             ["3"] = Frame("33", "32", "20"),
             ["4"] = new Dictionary<string, string> { ["GameThreadTime"] = "50", ["GPUTime"] = "20" },
+            ["5"] = Frame("33.2", "20.5", "10"),
         };
 
         Dictionary<string, object> bound = new GameObject().AddComponent<OptimizationOutputDoNext>().GetFrameDuration(30, frames);
+        CultureInfo.CurrentCulture = culture;
 
         var cpu = (Dictionary<int, Dictionary<string, float>>)bound["cpuBound"];
         var gpu = (Dictionary<int, Dictionary<string, float>>)bound["gpuBound"];
@@ -144,6 +193,28 @@ public class UploadTests
         Assert.Equal(new[] { 1 }, gpu.Keys);
         Assert.Equal(40 - 1000f / 30, cpu[0]["MSOver"], 3);
         Assert.Equal(1000f / 30, gpu[1]["totalTimeinMS"], 3);
+    }
+
+    private static void AssertAskedForARestart(ProfilerScene scene)
+    {
+        Assert.False(scene.ProcessingPanel.activeSelf);
+        Assert.False(scene.Success.activeSelf);
+        Assert.True(scene.NoProfiles.activeSelf);
+        Assert.Equal("SOMETHING HAPPENED RESTART SYSTEM!", scene.NoProfiles.GetComponent<TMP_Text>().text);
+    }
+
+    /// <summary>Points the scene at a project of the example's camera and, unless null, this profiler JSON.</summary>
+    private static void Project(ProfilerScene scene, string json)
+    {
+        string project = Path.Combine(Application.persistentDataPath, "Project");
+        Directory.CreateDirectory(Path.Combine(project, "Cameras"));
+        File.Copy(Path.Combine(Scenes.Data, "Cameras", "CameraTest_Sequence_Cam1.csv"), Path.Combine(project, "Cameras", "CameraTest_Sequence_Cam1.csv"));
+        if (json != null)
+        {
+            Directory.CreateDirectory(Path.Combine(project, "JSON"));
+            File.WriteAllText(Path.Combine(project, "JSON", "CameraTest_Sequence_Cam1.json"), json);
+        }
+        scene.ApiSystem.theUserCSVLocation = Path.Combine(project, "Cameras");
     }
 
     private static Dictionary<string, string> Frame(string frameTime, string gameThread, string gpu) =>
