@@ -110,9 +110,9 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         if(theCanvas.GetComponent<ApiCall>().currentIteration <= theCanvas.GetComponent<ApiCall>().numberOfCameras)
         {
             // set the text on screen
-            int currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
-            int numberOfCAMERAS = theCanvas.GetComponent<ApiCall>().numberOfCameras;
-            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"Camera {currentIteration1} of {numberOfCAMERAS}";
+            int currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
+            int numberOfCameras = theCanvas.GetComponent<ApiCall>().numberOfCameras;
+            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"Camera {currentIteration} of {numberOfCameras}";
             // this for loop will ensure that we can loop through all cameras if there are multiple
             SaveTheData(); // saves the text to the json file that we can locate and then put into the system
             ClickTheButton(); // run the above code again
@@ -137,9 +137,9 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         frameAssets = null; // makes the data null making it garbage collection fodder
         // code above will allow us to delete all the data used for one iteration
         theCanvas.GetComponent<ApiCall>().currentIteration --; // decrease the iteration to continue with a lower set
-        int currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
-        int numberOfCAMERAS = theCanvas.GetComponent<ApiCall>().numberOfCameras;
-        uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"ASSET {currentIteration1} of {numberOfCAMERAS}";
+        int currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
+        int numberOfCameras = theCanvas.GetComponent<ApiCall>().numberOfCameras;
+        uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"ASSET {currentIteration} of {numberOfCameras}";
         // Stepping back past camera 1 leaves this screen and resets the iteration to 0, so the
         // next ClickTheButton starts again at camera 1.
         if(theCanvas.GetComponent<ApiCall>().currentIteration <= 0)
@@ -176,22 +176,22 @@ public class PopulateAssetsToOptimize : MonoBehaviour
     {         
         int camTotal = theManager.GetComponent<ApiSystem>().theTotalNumberOfCameras;
         
-        int currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
+        int currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
         
-        if (currentIteration1 == 0)
+        if (currentIteration == 0)
         {
             // With no camera index yet, the label shows camera 1 instead of camera 0.
             theCanvas.GetComponent<ApiCall>().currentIteration ++; // anything if its Ascene does not have a camera that needs focus then it will be the camera that is 0 for the index 
-            currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
+            currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
         }
         // A project with zero cameras is still handled as a single camera.
         if (theCanvas.GetComponent<ApiCall>().numberOfCameras == 0)
         {
-            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"Camera {currentIteration1} of {1}";
+            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"Camera {currentIteration} of {1}";
         }
         else
         {
-            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"{currentIteration1} of {theCanvas.GetComponent<ApiCall>().numberOfCameras} being Optimized. Camera total {camTotal}";
+            uploadAndWhatCamera.GetComponent<TMP_Text>().text= $"{currentIteration} of {theCanvas.GetComponent<ApiCall>().numberOfCameras} being Optimized. Camera total {camTotal}";
         }
     }
     /// <summary>
@@ -310,10 +310,10 @@ public class PopulateAssetsToOptimize : MonoBehaviour
 
 
     // ------ THIS IS THE MESS OF FUNCTIONS NEEDED TO RUN THE ACCEPT OR DECLINE BUTTONS IF A BUTTON IS CLICKED ONCE THEN SWITCH TO THE NEXT IMAGE  INSTEAD OF BOTH AT THE SAME TIME ----
-    public void AddToTheListOfNotToAdd(AssetInfo theAsset, GameObject Image1,GameObject Image2, GameObject selfGameObject)
+    public void AddToTheListOfNotToAdd(AssetInfo theAsset, GameObject includedImage,GameObject leftOutImage, GameObject selfGameObject)
     {
-        Image1.SetActive(false);
-        Image2.SetActive(true);
+        includedImage.SetActive(false);
+        leftOutImage.SetActive(true);
 
         // The excluded row is kept in the exclusion list, and only its on-screen entry is dropped,
         // so FlipThough will not destroy it.
@@ -334,11 +334,11 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         ClickTheButton(); // this will populate for the objects that do not show up for the object that was previously ignored
         // without having this in it, it means that the assets that show up after we ignore an object don't show up which makes no sense.
     }
-    public void RemoveFromListOfNotToAdd(AssetInfo theAsset, GameObject Image1,GameObject Image2, GameObject selfGameObject)
+    public void RemoveFromListOfNotToAdd(AssetInfo theAsset, GameObject includedImage,GameObject leftOutImage, GameObject selfGameObject)
     {
 
-        Image1.SetActive(true);
-        Image2.SetActive(false);
+        includedImage.SetActive(true);
+        leftOutImage.SetActive(false);
         // Items are matched by object name, which is the actor name, so assets sharing an actor
         // name count as the same one.
         foreach(GameObject go in theListOfAssetsThatShowUpButAreNotForOptimization)
@@ -428,8 +428,8 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         foreach (var theObject in frameAssets)
         {
 
-            int numberOfTextures1 = theObject.OptiNeeded.Texture.Number;
-            int numberOfPolygons1 = theObject.OptiNeeded.Polygon.Number;
+            int numberOfTextures = theObject.OptiNeeded.Texture.Number;
+            int numberOfPolygons = theObject.OptiNeeded.Polygon.Number;
             var sortedPolygonAssets = theObject.OptiNeeded.Polygon.Assets
                 .OrderByDescending(a => a.distance)
                 .ToList();
@@ -444,7 +444,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
             {
                 // A non-short-circuit & is used, so both sides are always evaluated; the result is
                 // the same as with &&.
-                if (!setOfAssetsToNotOptimize.Contains(theAsset.actorName) & numberOfPolygons1 > 0 )
+                if (!setOfAssetsToNotOptimize.Contains(theAsset.actorName) & numberOfPolygons > 0 )
                 {
                 // adding the assets for the polygon count
                 
@@ -469,19 +469,19 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                 theAssets.Add(theAsset);
                 // Each decimated asset is counted as removing 30% of its polygons, e.g. 10000
                 // needed minus 0.3 times 20000 gives -4000, which means done.
-                numberOfPolygons1 =  (int)(Mathf.Ceil(numberOfPolygons1 - (theAsset.PolygonCount *.30f)));
+                numberOfPolygons =  (int)(Mathf.Ceil(numberOfPolygons - (theAsset.PolygonCount *.30f)));
                 
                 }
             }
             // Accept stays off while excess polygons remain; only the first frame can switch it
             // on, so a later frame's excess keeps it off.
-            if(numberOfPolygons1 > 0)
+            if(numberOfPolygons > 0)
             {
                 acceptButton.SetActive(false);
                 waitForSelectButton.SetActive(true);
 
             }
-            else if(0 >= numberOfPolygons1 && theObject == frameAssets[0])
+            else if(0 >= numberOfPolygons && theObject == frameAssets[0])
             {
                 acceptButton.SetActive(true);
                 waitForSelectButton.SetActive(false);
@@ -492,7 +492,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                 
                 bool isAssetMadeOrNot = !setOfAssetsToNotOptimize.Contains(theAsset.actorName); // this will make sure that other items are added if there was one that was not an asset that needed to be optimized
             // THIS IS THE CODE TO COLLECT THE TEXTURE ASSETS USED
-                if (numberOfTextures1 > 0 & isAssetMadeOrNot)
+                if (numberOfTextures > 0 & isAssetMadeOrNot)
                 {
                     // THE TEXTURE COUNT
                     var currentDictionary = theAsset.OptimizationType;
@@ -530,18 +530,18 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                     // e.g. 1024 times 1024 times 3 gives 3145728.
                     int ActualOptimizationSize = (int)calculatedOptimizationSizeValue * (int)calculatedOptimizationSizeValue * theDictionary.Count;
                     theAssets.Add(theAsset);
-                    numberOfTextures1 =  (int)(Mathf.Ceil(numberOfTextures1 - (ActualOptimizationSize*1f)));
+                    numberOfTextures =  (int)(Mathf.Ceil(numberOfTextures - (ActualOptimizationSize*1f)));
                 }
 
             }
             // Accept stays off while excess textures or polygons remain in any frame.
-            if(numberOfTextures1 > 0 || numberOfPolygons1 > 0)
+            if(numberOfTextures > 0 || numberOfPolygons > 0)
             {
                 acceptButton.SetActive(false);
                 waitForSelectButton.SetActive(true);
 
             }
-            else if(0 >= numberOfTextures1 && theObject == frameAssets[0])
+            else if(0 >= numberOfTextures && theObject == frameAssets[0])
             {
                 acceptButton.SetActive(true);
                 waitForSelectButton.SetActive(false);
@@ -572,23 +572,23 @@ public class PopulateAssetsToOptimize : MonoBehaviour
         if (theCanvas.GetComponent<ApiCall>().numberOfCameras > 0)
         {
             
-            int currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
+            int currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
             // The file is indexed at the iteration minus 2 because the iteration was already
             // advanced; at iteration 1 this index is -1 and throws.
-            string fileName2 = Path.GetFileNameWithoutExtension(files[currentIteration1-2]);
-            string[] split2 = fileName2.Split('_');
+            string fileName = Path.GetFileNameWithoutExtension(files[currentIteration-2]);
+            string[] fileNameParts = fileName.Split('_');
             // The last underscore-separated part of the file name is dropped, e.g. "scene_cam_3"
             // gives "scene_cam.json".
-            string theoptimizationGlbName = string.Join("_", split2.Take(split2.Length - 1));       
+            string theoptimizationGlbName = string.Join("_", fileNameParts.Take(fileNameParts.Length - 1));       
 
             jsonPathLocation = directoryPath + "/" + theoptimizationGlbName + ".json";
         }
         else
         {
-            int currentIteration1 = theCanvas.GetComponent<ApiCall>().currentIteration;
-            string fileName2 = Path.GetFileNameWithoutExtension(files[currentIteration1-2]);
-            string[] split2 = fileName2.Split('_');
-            string theoptimizationGlbName = string.Join("_", split2.Take(split2.Length - 1));       
+            int currentIteration = theCanvas.GetComponent<ApiCall>().currentIteration;
+            string fileName = Path.GetFileNameWithoutExtension(files[currentIteration-2]);
+            string[] fileNameParts = fileName.Split('_');
+            string theoptimizationGlbName = string.Join("_", fileNameParts.Take(fileNameParts.Length - 1));       
 
             jsonPathLocation = directoryPath + "/" + theoptimizationGlbName + ".json";
         }
