@@ -227,14 +227,10 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                     {
                         using (System.Drawing.Image image = System.Drawing.Image.FromFile(theTextureSizes))
                         {
-                            // Get the width and height of the image
-                            string theWidth = image.Width.ToString();
-                            string theHeight = image.Height.ToString();
-
                             // Display the width and height in the console or use them as needed
-                            System.Console.WriteLine("Width: " + theWidth + ", Height: " + theHeight);
+                            System.Console.WriteLine("Width: " + image.Width + ", Height: " + image.Height);
 
-                            int indivdualTextureSize =  (int.Parse(theWidth) *  int.Parse(theHeight));
+                            int indivdualTextureSize =  image.Width * image.Height;
                             theTextureSize += indivdualTextureSize;
                             textureSizes.Add($"textureSize_{iterations}", indivdualTextureSize);
                             iterations ++;
@@ -286,14 +282,11 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                     {
                         using (System.Drawing.Image image = System.Drawing.Image.FromFile(theTextureSizes))
                         {
-                            string theWidth = image.Width.ToString();
-                            string theHeight = image.Height.ToString();
-
                             // Display the width and height in the console or use them as needed
-                            System.Console.WriteLine("Width: " + theWidth + ", Height: " + theHeight);
+                            System.Console.WriteLine("Width: " + image.Width + ", Height: " + image.Height);
 
                             // Calculate the texture size using the image dimensions
-                            int individualTextureSize = int.Parse(theWidth) * int.Parse(theHeight);
+                            int individualTextureSize = image.Width * image.Height;
                             totalTextureSize += individualTextureSize;
                         }
                     }
@@ -528,7 +521,7 @@ public class PopulateAssetsToOptimize : MonoBehaviour
                     }
                     // The saving is counted as the new size squared times the number of textures,
                     // e.g. 1024 times 1024 times 3 gives 3145728.
-                    int ActualOptimizationSize = (int)calculatedOptimizationSizeValue * (int)calculatedOptimizationSizeValue * theDictionary.Count;
+                    int ActualOptimizationSize = calculatedOptimizationSizeValue * calculatedOptimizationSizeValue * theDictionary.Count;
                     theAssets.Add(theAsset);
                     numberOfTextures =  (int)(Mathf.Ceil(numberOfTextures - (ActualOptimizationSize*1f)));
                 }
