@@ -339,7 +339,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
             
             yield return null;
 
-            // Step 2: Deserialize JSON data to a JObject
+            // Deserialize JSON data to a JObject
             try
             {
                 jsonInfo = JObject.Parse(projectProfilerDataJSON);
@@ -542,10 +542,10 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     string unrealFrameKey = unrealProperty.Name;
                     if (unrealFrameKey == frameDict.Key.ToString())
                     {
-                        foreach (JProperty unrealProperty2 in jsonInfo[unrealFrameKey].Children().OfType<JProperty>())
+                        foreach (JProperty unrealAssetProperty in jsonInfo[unrealFrameKey].Children().OfType<JProperty>())
                         {
                             //Do something for each asset, here we use it as frameKeyInside, for loop for each Asset
-                            string frameKeyInside = unrealProperty2.Name;
+                            string frameKeyInside = unrealAssetProperty.Name;
                             var value = jsonInfo[unrealFrameKey][frameKeyInside];
                             // An asset with no PolygonCount still goes on to GetAllTheData, which
                             // reads PolygonCount with Value<int>(). That read fails, so it gives
@@ -576,7 +576,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                 }
 
                 // Get the largest polycounts up to the limit and sum them up
-                int topSixPolycountSums = polys
+                int largestPolycountsSum = polys
                     .OrderByDescending(n => n)
                     .Take(limitSelector)
                     .ToList()
@@ -587,7 +587,7 @@ public class OptimizationOutputDoNext : MonoBehaviour
                 OptiNeeded opti = new OptiNeeded
                 {
                     Texture = new OptimizationData { Number = 0, Assets = allPolyAssetsData },
-                    Polygon = new OptimizationData { Number = topSixPolycountSums, Assets = allPolyAssetsData },
+                    Polygon = new OptimizationData { Number = largestPolycountsSum, Assets = allPolyAssetsData },
                 };
 
                 FrameAsset allFrameData = new FrameAsset{FrameNumber = frameDict.Key, OptiNeeded = opti};
@@ -672,23 +672,23 @@ public class OptimizationOutputDoNext : MonoBehaviour
                     string unrealFrameKey = unrealProperty.Name;
                     if (unrealFrameKey == frameDict.Key.ToString())
                     {
-                        foreach (JProperty unrealProperty2 in jsonInfo[unrealFrameKey].Children().OfType<JProperty>())
+                        foreach (JProperty unrealAssetProperty in jsonInfo[unrealFrameKey].Children().OfType<JProperty>())
                         {
                             //Do something for each asset, here we use it as frameKeyInside, for loop for each Asset
-                            string frameKeyInside = unrealProperty2.Name;
+                            string frameKeyInside = unrealAssetProperty.Name;
                             
                             int textureLimit = 0;
                             // A frame can be in only one of the two bound dictionaries, so for a
                             // given frame number either this pass or the CPU pass runs, never
                             // both. The merge below then only ever creates new entries.
-                            foreach (JProperty unrealProperty3 in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"]?.Children().OfType<JProperty>() ?? Enumerable.Empty<JProperty>())
+                            foreach (JProperty unrealMaterialProperty in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"]?.Children().OfType<JProperty>() ?? Enumerable.Empty<JProperty>())
                             {
                                 
-                                string materialKey = unrealProperty3.Name;
-                                foreach (JProperty unrealProperty4 in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"][materialKey].Children().OfType<JProperty>())
+                                string materialKey = unrealMaterialProperty.Name;
+                                foreach (JProperty unrealTextureProperty in jsonInfo[unrealFrameKey][frameKeyInside]["materialWithTexture"][materialKey].Children().OfType<JProperty>())
                                 {
                                     
-                                    string textureKey = unrealProperty4.Name;
+                                    string textureKey = unrealTextureProperty.Name;
                                     string[] textureSizesArray = new string[2];
                                     try
                                     {
@@ -707,10 +707,8 @@ public class OptimizationOutputDoNext : MonoBehaviour
                                                 using (System.Drawing.Image image = System.Drawing.Image.FromFile(textureSizeValueAsString))
                                                 {
                                                     //Get the width and height of the image.
-                                                    int width = image.Width;
-                                                    string widthAsString = width.ToString();
-                                                    int height = image.Height;
-                                                    string heightAsString = height.ToString();
+                                                    string widthAsString = image.Width.ToString();
+                                                    string heightAsString = image.Height.ToString();
 
                                                     Console.WriteLine("Width: " + widthAsString + ", Height: " + heightAsString);
                                                     textureSizesArray = new[] { widthAsString, heightAsString };
@@ -766,33 +764,32 @@ public class OptimizationOutputDoNext : MonoBehaviour
                         }
                     }
                 }
-                int topSixTextureSizesums = largestTextureSizes
+                int largestTextureSizesSum = largestTextureSizes
                     .OrderByDescending(n => n)
                     .Take(limitSelector)
                     .ToList()
                     .Sum();
 
-                // Despite the name, this flag becomes true when the frame is found, so the block
-                // below runs only when no CPU entry exists for this frame number.
-                bool frameNotExist = false;
+                // The block below runs only when no CPU entry exists for this frame number.
+                bool frameExists = false;
                 //Checks if the frame already exists and, if so, sets its texture data
                 foreach (FrameAsset theFrame in frameAssets)
                 {
                     if(theFrame.FrameNumber == frameDict.Key)
                     {
-                        frameNotExist = true;
-                        theFrame.OptiNeeded.Texture.Number = topSixTextureSizesums;
+                        frameExists = true;
+                        theFrame.OptiNeeded.Texture.Number = largestTextureSizesSum;
                         theFrame.OptiNeeded.Texture.Assets = allSizeTextureAssetsData;
                         break;
                     }
                 }
 
-                if(frameNotExist == false)
+                if(frameExists == false)
                 {
                     
                     OptiNeeded opti = new OptiNeeded
                     {
-                        Texture = new OptimizationData { Number = topSixTextureSizesums, Assets = allSizeTextureAssetsData},
+                        Texture = new OptimizationData { Number = largestTextureSizesSum, Assets = allSizeTextureAssetsData},
                         Polygon = new OptimizationData { Number = 0, Assets = new List<AssetInfo>() }
                     };
 
